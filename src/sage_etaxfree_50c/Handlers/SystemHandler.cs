@@ -56,6 +56,8 @@ namespace sage_etaxfree_50c.Handlers
 		internal void SetEventHandler(ExtenderSystemEvents eventHandler)
 		{
 			this.eventHandler = eventHandler;
+			eventHandler.OnInitialize += OnInitialize;
+			eventHandler.OnMenuItem += I_eventObject_OnMenuItem;
 		}
 	}
 }

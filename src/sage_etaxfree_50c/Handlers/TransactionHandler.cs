@@ -34,6 +34,17 @@ namespace sage_etaxfree_50c.Handlers
         {
         }
 
+        public void SetHeaderEventsHandler(ExtenderEvents extenderEvents)
+        {
+            _extenderEvents = extenderEvents;
+            _extenderEvents.OnInitialize += OnInitialize;
+            _extenderEvents.OnLoad += OnLoad;
+            _extenderEvents.OnMenuItem += OnMenuItem;
+            _extenderEvents.OnNew += OnNew;
+            _extenderEvents.OnSave += OnSave;
+            _extenderEvents.OnValidating += OnValidating;
+        }
+
         public static List<object> _products = new List<object>();
         public static List<object> _eligibleProducts = new List<object>();
         public static List<object> _nonElegibleProducts = new List<object>();
@@ -93,9 +104,21 @@ namespace sage_etaxfree_50c.Handlers
                         App.Provider.Print(documentDate?.Trim(), documentNumber?.Trim(), documentString?.Trim());
                         logger.Info("TAG.REPRINT: FINISHED");
                         break;
+                    case "etaxfree":
+                        // OK keeps the buyer's form and the ticked lines, and launches the issue on
+                        // the next validation and save.
+                        var eTaxFree = new ETaxFree(_transactionManager.Transaction);
+                        if (eTaxFree.ShowDialog() == DialogResult.OK)
+                        {
+                            _eTaxFree = eTaxFree;
+                            _products = _transactionManager.Transaction.Details.Cast<ItemTransactionDetail>().Select(line => (object)line.LineItemID).ToList();
+                            _eligibleProducts = eTaxFree.EligibleLines.ToList();
+                            _launch = true;
+                        }
+                        break;
                     default:
-                        // Any tag other than settings or reprint is forwarded lowercased to the
-                        // framework's POS function handler.
+                        // Any tag other than settings, reprint or etaxfree is forwarded lowercased to
+                        // the framework's POS function handler.
                         logger.Info($"CALLING ORIGINAL METHOD OnFuncPOS({tag.ToLower()}) to Smart Framework");
                         new FuncPOS(Extender.SmartApp).OnFuncPOS(tag.ToLower());
                         logger.Info("METHOD: FINISHED");
@@ -121,13 +144,12 @@ namespace sage_etaxfree_50c.Handlers
 
         public void OnSave(object sender, ExtenderEventArgs e)
         {
-            // _launch is reset by OnNew and nothing shown sets it, so provider registration is
-            // skipped unless another path raises it.
+            // _launch is set when the etaxfree dialog is confirmed and reset by OnNew; without it
+            // nothing is registered.
             if (!_launch)
                 return;
 
-            // _eTaxFree is never assigned here, so formValues must be populated elsewhere before a
-            // launched save.
+            // formValues holds what was typed in the etaxfree dialog that set _launch.
             App.Provider.New(_transactionManager.Transaction, new Buyer
             {
                 TaxRegistrationNumber = _transactionManager.Transaction.PartyFederalTaxID,
@@ -237,10 +259,8 @@ namespace sage_etaxfree_50c.Handlers
 
             if (App.Settings.TransactionType == 0)
             {
-                // Summing with a double cast requires _eligibleProducts to hold boxed doubles
-                // here, while AddServiceLine casts the same entries to int; a list holding the
-                // other type throws InvalidCastException.
-                double _grossAmount = _eligibleProducts.Sum(item => (double)item);
+                // The gross amount of the eligible lines, whose ids _eligibleProducts holds.
+                double _grossAmount = _transactionManager.Transaction.Details.Cast<ItemTransactionDetail>().Where(line => _eligibleProducts.Contains(line.LineItemID)).Sum(line => line.TotalGrossAmount);
 
                 // A zero sum, including an empty list, adds no service line.
                 if (_grossAmount != 0)

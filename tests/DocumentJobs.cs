@@ -114,7 +114,7 @@ namespace tests
 			string date = null, number = null, document = null;
 			new SQLTaxFreeLog(Extender.SmartApp).Get(ref date, ref number, ref document);
 			Assert.Equal("TF000001", number);
-			Assert.Contains("AO, born", File.ReadAllText(Path.Combine(Constants.PATH_ENGINE, "etaxfree", "TF000001.form.txt")));
+			Assert.Contains("AO, born", File.ReadAllText(ServiceFile("TF000001.form.txt")));
 			Assert.Equal(3, CompanyData.Customers[7].TenderID);
 		}
 

@@ -68,7 +68,10 @@ namespace tests
 		protected static ItemTransaction Sale(string document, double number) =>
 			new ItemTransaction { TransDocument = document, TransSerial = "A", TransDocNumber = number, TotalGrossAmount = 100 };
 
+		/// <summary>A file in the tax-free service stand-in's folder.</summary>
+		protected static string ServiceFile(string name) => Path.Combine(Constants.PATH_ENGINE, "etaxfree", name);
+
 		/// <summary>The tax-free service stand-in's record of a number.</summary>
-		protected static string Record(string number) => File.ReadAllText(Path.Combine(Constants.PATH_ENGINE, "etaxfree", number + ".tf"));
+		protected static string Record(string number) => File.ReadAllText(ServiceFile(number + ".tf"));
 	}
 }

@@ -50,7 +50,7 @@ namespace tests
 
 			App.Provider.New(Sale("FT", 1), new Buyer());
 			App.Provider.New(Sale("FT", 2), new Buyer());
-			var form = Path.Combine(Constants.PATH_ENGINE, "etaxfree", "TF000002.form.txt");
+			var form = ServiceFile("TF000002.form.txt");
 			File.Delete(form);
 			Menu(System, "reprint");
 			Assert.Contains("Sale: FT A/2", File.ReadAllText(form));

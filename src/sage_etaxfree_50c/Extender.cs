@@ -72,7 +72,7 @@ namespace sage_etaxfree_50c
 			{
 				if (sage_etaxfree.App.Settings.ShowWarningSmartETaxFreeVersion21_4_17)
 				{
-					var msgboxres = SmartApp.Engine.CoreGlobalSettings.MsgBoxFrontOffice(SmartFramework.Core.Localization.Global.WarningSmartETaxFreeVersion21_4_17, VBA.VbMsgBoxStyle.vbOKOnly, SmartApp._appName);
+					SmartApp.Engine.CoreGlobalSettings.MsgBoxFrontOffice(SmartFramework.Core.Localization.Global.WarningSmartETaxFreeVersion21_4_17, VBA.VbMsgBoxStyle.vbOKOnly, SmartApp._appName);
 					// Clearing the flag and saving local settings makes the warning appear once
 					// per installation.
 					sage_etaxfree.App.Settings.ShowWarningSmartETaxFreeVersion21_4_17 = false;
@@ -94,16 +94,13 @@ namespace sage_etaxfree_50c
 
 				// Early exit keeps a second call from initialising the framework again; the same
 				// handler object is returned to the host.
-				string appDir11 = Constants.PATH_ENGINE;
-				string appDir22 = Constants.PATH_PORTAL;
-
 				SmartApp.displayErrors = false;
 
-				SmartApp.Init(appDir11, appDir22, System.Diagnostics.FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion); // Instance a new app framework.
+				SmartApp.Init(Constants.PATH_ENGINE, Constants.PATH_PORTAL, System.Diagnostics.FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion); // Instance a new app framework.
 
 				if (SmartApp.IsInitialized)
 				{
-					var appProvider = new sage_etaxfree.App(SmartApp).Initialize(); // Give control over the application to our custom class.
+					new sage_etaxfree.App(SmartApp).Initialize(); // Give control over the application to our custom class.
 
 					// Runs after the app provider is set up because it writes back through its
 					// settings.
@@ -128,7 +125,7 @@ namespace sage_etaxfree_50c
 			{
 				// The error is shown to the user, then rethrown unchanged so the host still sees
 				// the failure.
-				System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(ex.Message + "\r" + ex.Source + "\r" + ex.StackTrace);
+				System.Windows.Forms.MessageBox.Show(ex.Message + "\r" + ex.Source + "\r" + ex.StackTrace);
 				throw;
 			}
 		}

@@ -49,8 +49,7 @@ namespace sage_etaxfree_50c.Handlers
 		{
 			// A new transaction handler is made per menu click, so no state carries over between
 			// clicks.
-			var th = new TransactionHandler();
-			th.OnMenuItem(entityObject, e);
+			new TransactionHandler().OnMenuItem(entityObject, e);
 		}
 
 		internal void SetEventHandler(ExtenderSystemEvents eventHandler)

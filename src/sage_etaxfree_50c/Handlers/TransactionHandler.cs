@@ -87,8 +87,7 @@ namespace sage_etaxfree_50c.Handlers
                 {
                     case "settings":
                         logger.Info("TAG.SETTINGS: BEGIN");
-                        var tagTypes = new Settings(Extender.SmartApp);
-                        var result_tagTypes = tagTypes.ShowDialog();
+                        new Settings(Extender.SmartApp).ShowDialog();
                         logger.Info("TAG.SETTINGS: FINISHED");
                         break;
                     case "reprint":
@@ -167,7 +166,7 @@ namespace sage_etaxfree_50c.Handlers
             customer = (CustomerClass)Extender.SmartApp.Engine.DSOCache.CustomerProvider.GetCustomerFromPartyID(_transactionManager.Transaction.PartyID, false, true);
             // The customer's default tender is overwritten with the tender used on this sale.
             customer.TenderID = _transactionManager.Transaction.Tender.TenderID;
-            SmartResponse smartResponse = Extender.SmartApp.SageControllers.Customer.Patch(customer, false, false);
+            Extender.SmartApp.SageControllers.Customer.Patch(customer, false, false);
 
             // Clearing and then replacing the static lists resets state shared by all handler
             // instances for the next document.
@@ -211,7 +210,7 @@ namespace sage_etaxfree_50c.Handlers
                             {
                                 // FromString fills the shared _TransactionID field; the lookups
                                 // below read that field, not the returned value.
-                                var x = _TransactionID.FromString(transactionid);
+                                _TransactionID.FromString(transactionid);
 
                                 if (new SQLTaxFree(Extender.SmartApp).Exist(_TransactionID.TransDocument, _TransactionID.TransSerial, _TransactionID.TransDocNumber.ToString()))
                                 {
@@ -224,7 +223,7 @@ namespace sage_etaxfree_50c.Handlers
                         {
                             // As above, the originating document is read back through
                             // _TransactionID after this call.
-                            var OriginsIDs = _TransactionID.FromString(trn.OriginatingON);
+                            _TransactionID.FromString(trn.OriginatingON);
 
                             if (new SQLTaxFree(Extender.SmartApp).Exist(_TransactionID.TransDocument, _TransactionID.TransSerial, _TransactionID.TransDocNumber.ToString()))
                             {
@@ -341,7 +340,7 @@ namespace sage_etaxfree_50c.Handlers
             _transLine.Quantity = 1.000000;
             _transLine.UnitPrice = _grossAmount;
             _transLine.UnitList = _item.UnitList;
-            bool flag = _transLine.SetUnitOfSaleID("UN");
+            _transLine.SetUnitOfSaleID("UN");
             _transLine.TaxableGroupID = _item.TaxableGroupID;
             // The new line's id is one past the current line count; this relies on existing ids
             // running 1..Count, otherwise it can collide with a line already present.

@@ -26,8 +26,8 @@ namespace sage_etaxfree_50c
 			return string.Empty;
 		}
 
-		internal Handlers.TransactionHandler entity1Handler;
-		internal Handlers.TransactionHandler entity30Handler;
+		internal Handlers.TransactionHandler invoiceHandler;
+		internal Handlers.TransactionHandler creditNoteHandler;
 
 		public void SetExtenderEventHandler(string entityId, ExtenderEvents eventHandler)
 		{
@@ -43,18 +43,18 @@ namespace sage_etaxfree_50c
 				case (Constants.InvoiceEntity):
 					// One handler per document type is created lazily and reused when the host
 					// sets events again.
-					if (entity1Handler == null)
+					if (invoiceHandler == null)
 					{
-						entity1Handler = new Handlers.TransactionHandler();
+						invoiceHandler = new Handlers.TransactionHandler();
 					}
-					entity1Handler.SetHeaderEventsHandler(eventHandler);
+					invoiceHandler.SetHeaderEventsHandler(eventHandler);
 					break;
 				case (Constants.CreditEntity):
-					if (entity30Handler == null)
+					if (creditNoteHandler == null)
 					{
-						entity30Handler = new Handlers.TransactionHandler();
+						creditNoteHandler = new Handlers.TransactionHandler();
 					}
-					entity30Handler.SetHeaderEventsHandler(eventHandler);
+					creditNoteHandler.SetHeaderEventsHandler(eventHandler);
 					break;
 				default:
 					break;

@@ -63,7 +63,7 @@ namespace sage_etaxfree_50c
 
 		internal Handlers.SystemHandler systemHandler;
 
-		private void TimerSmartUpdateStart()
+		private void ShowVersionWarning()
 		{
 			System.Diagnostics.FileVersionInfo fvi = System.Diagnostics.FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
 			// Only file version 21.4.17 triggers the warning; any other version leaves the setting
@@ -104,7 +104,7 @@ namespace sage_etaxfree_50c
 
 					// Runs after the app provider is set up because it writes back through its
 					// settings.
-					TimerSmartUpdateStart();
+					ShowVersionWarning();
 
 					// Until this runs, ValidConfig stays true from the constructor; afterwards
 					// document event handlers are attached only with a valid license.

@@ -45,7 +45,7 @@ namespace sage_etaxfree_50c.Handlers
 
 		private ExtenderSystemEvents eventHandler;
 
-		private void I_eventObject_OnMenuItem(object entityObject, ExtenderEventArgs e)
+		private void OnMenuItem(object entityObject, ExtenderEventArgs e)
 		{
 			// A new transaction handler is made per menu click, so no state carries over between
 			// clicks.
@@ -56,7 +56,7 @@ namespace sage_etaxfree_50c.Handlers
 		{
 			this.eventHandler = eventHandler;
 			eventHandler.OnInitialize += OnInitialize;
-			eventHandler.OnMenuItem += I_eventObject_OnMenuItem;
+			eventHandler.OnMenuItem += OnMenuItem;
 		}
 	}
 }
